@@ -18,14 +18,46 @@ namespace Licensing
 			if (IsLicenseValidated) return new LicenseStub(this, (string)"");
 			IsLicenseValidated = true;
 			License license;
-			lock (LicenseLock)
+			lock (ProviderLock)
 			{
-				license = ValidateLicense(context, type, instance, allowExceptions, false, false, false, (string)"", (string)"", (string)null, false, false, false);
-				// The flag is cleared only after validation, so the guard covers the whole
-				// ValidateLicense call.
-				IsLicenseValidated = false;
+				try
+				{
+					license = ValidateLicense(context, type, instance, allowExceptions, false, false, false, (string)"", (string)"", (string)null, false, false, false);
+				}
+				finally
+				{
+					// The flag is cleared after validation, whether it grants, refuses or throws,
+					// so the guard covers the whole ValidateLicense call and no more.
+					IsLicenseValidated = false;
+				}
 				return license;
 			}
+		}
+
+		/// <summary>
+		/// Grants a licence only when a public key is given, the licence file exists and its bytes
+		/// are a signature of this machine's key. Anything that fails on the way counts as no
+		/// licence.
+		/// </summary>
+		internal License ValidateLicense(LicenseContext context, Type type, object instance, bool allowExceptions, bool useProcessor, bool useMac, bool useBaseBoard, string licenseSuffix, string productKey, string publicKeyXml, bool usePnpDevice, bool useComputerSystem, bool useUuid)
+		{
+			try
+			{
+				ProductKey = productKey;
+				string key = BuildLicenseKey(useProcessor, useMac, useBaseBoard, usePnpDevice, useComputerSystem, useUuid);
+				string path = BuildLicenseMessage(licenseSuffix);
+				if (publicKeyXml != null && File.Exists(path))
+				{
+					SignatureBytes = ReadAllBytes(path);
+					LicenseBlob = Encoding.Unicode.GetBytes(key);
+					if (VerifyRsaSignature(CreateRsaKeyFromXml(publicKeyXml), LicenseBlob, SignatureBytes)) return new LicenseStub(this, key);
+				}
+			}
+			catch
+			{
+			}
+			if (allowExceptions) throw new LicenseException(type, instance);
+			return null;
 		}
 
 		internal static void EnsureInitialized()
@@ -148,9 +180,9 @@ namespace Licensing
 			// The difference overflows int when the bounds are far apart, for example minValue =
 			// int.MinValue and maxValue = int.MaxValue, which gives -1.
 			int range = maxValue - minValue;
-			// For an overflowed range the full 32-bit word is used with the difference taken in
-			// long, so the span is not lost.
-			if (range < 0)  return minValue + (int)(ReciprocalOfTwoTo32 * (adapterSeedFour = (adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8))) * ((long)maxValue - (long)minValue));			
+			// For an overflowed range the full 32-bit word is used with the difference and the
+			// sum taken in long, so the span is not lost.
+			if (range < 0)  return (int)(minValue + (long)(ReciprocalOfTwoTo32 * (adapterSeedFour = (adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8))) * ((long)maxValue - (long)minValue)));			
 			else return minValue + (int)(ReciprocalOfTwoTo31 * ((adapterSeedFour = (adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8))) & 0x7FFFFFFF) * range);			
 		}
 
@@ -233,7 +265,7 @@ namespace Licensing
 		{
 			uint t;
 			// One word is drawn and cached in adapterSeedFive. Its bits are then handed out from
-			// TopBitMask downward, one per call, and a fresh word is drawn after bit 0 has been
+			// BitThirtyOneMask downward, one per call, and a fresh word is drawn after bit 0 has been
 			// used.
 			if (bitMask == 1)
 			{
@@ -242,7 +274,7 @@ namespace Licensing
 				adapterSeedTwo = adapterSeedThree;
 				adapterSeedThree = adapterSeedFour;
 				adapterSeedFive = adapterSeedFour = (adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8));
-				bitMask = TopBitMask;
+				bitMask = BitThirtyOneMask;
 				// A clear bit returns true.
 				return (adapterSeedFive & bitMask) == 0;
 			}
@@ -413,7 +445,7 @@ namespace Licensing
 			}catch{}
 		}
 
-		internal static void LogFallback(string text){}
+		internal static void LogFallback(string text){Console.Error.WriteLine(text);}
 
 		private static string GetEntryLocation()
 		{

@@ -33,8 +33,8 @@ namespace Licensing
         private const uint ChannelTwoAlt = 2;
         private const uint ChannelThree = 3;
         private const uint ChannelFour = 4;
-        internal static object ProviderLock;
-        internal static object HashLock;
+        internal static object ProviderLock = new object();
+        internal static object HashLock = new object();
         private static SortedList LicenseCache;
         private static SortedList KeyCache;
         private static bool IsLicenseValidated = false;
@@ -47,7 +47,7 @@ namespace Licensing
         private uint adapterSeedFive;
         internal static byte[] LicenseBlob;
         internal static byte[] SignatureBytes;
-        internal static string ProductKey;
+        internal static string ProductKey = "";
 
         private static string HardwareId;
         internal static string ProviderVersion;

@@ -25,7 +25,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
         {
             ProviderVersion = ProductKey + ProviderVersion;
         }
-        ProviderVersion = ComputeStringHash(ProviderVersion);
+        ProviderVersion = ComputeMd5Hex(ProviderVersion);
 		byte[] array = Encoding.Unicode.GetBytes(ProviderVersion);
 		ProviderVersion = "";
 		// Encoding.Unicode writes two bytes per character, so these 16 bytes cover only the first
@@ -79,7 +79,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
         {
             ProviderUrl = ProductKey + ProviderUrl;
         }
-        ProviderUrl = ComputeStringHash(ProviderUrl);
+        ProviderUrl = ComputeMd5Hex(ProviderUrl);
 		byte[] array = Encoding.Unicode.GetBytes(ProviderUrl);
 		ProviderUrl = "";
 		// Same 16-byte, 8-character window as in BuildLicenseKey.
@@ -127,17 +127,17 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		return result;
 	}
 
-	internal static RsaKey CreateRsaKeyFromXml(string xml)
+	internal static RSACryptoServiceProvider CreateRsaKeyFromXml(string xml)
 	{
-		RsaKey rsaKey = new RsaKey();
+		RSACryptoServiceProvider rsaKey = new RSACryptoServiceProvider();
 		rsaKey.FromXmlString(xml);
 		return rsaKey;
 	}
 
-    internal static bool VerifyRsaSignature(RsaKey rsaKey, byte[] rgbHash, byte[] signature)
+    internal static bool VerifyRsaSignature(RSACryptoServiceProvider rsaKey, byte[] rgbHash, byte[] signature)
 	{
         // HashAlgorithm.Create returns null for a name it does not recognise.
-        return rsaKey.VerifySignedData(rgbHash, System.Security.Cryptography.HashAlgorithm.Create(StringTable.TextLookup.GetString(2592)), signature);
+        return rsaKey.VerifyData(rgbHash, System.Security.Cryptography.HashAlgorithm.Create(StringTable.TextLookup.GetString(2592)), signature);
 	}
 
 	internal static byte[] ReadAllBytes(string path)
@@ -175,7 +175,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 
     private static string QueryNativeString(string UserName, string fileName)
 	{
-		uint handle = CreateFile(UserName + StringTable.TextLookup.GetString(2602) + fileName, ReadAccessMask, 1U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
+		uint handle = CreateFile(UserName + StringTable.TextLookup.GetString(2602) + fileName, BitThirtyOneMask, 1U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
 		// uint.MaxValue is the 32-bit form of the invalid-handle value that CreateFile returns on
 		// failure.
 		if (handle != uint.MaxValue)
@@ -249,7 +249,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 			}
 			IsActivationChecked = true;
 		}
-		if (ActivationCode == string.Empty)
+		if (ActivationCode == null)
 		{
 			ActivationCode = "";
 		}
@@ -273,7 +273,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 			catch
 			{
 			}
-			if (ResolvedLicenseKey == string.Empty)
+			if (ResolvedLicenseKey == null)
 			{
 				ResolvedLicenseKey = "";
 			}
@@ -322,7 +322,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 			}
 			IsExpiryChecked = true;
 		}
-		if (ExpiryDate == string.Empty)
+		if (ExpiryDate == null)
 		{
 			ExpiryDate = "";
 		}
@@ -495,9 +495,9 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 
 	private static string GetPnpDeviceId()
 	{
-		if (!IsPnpDeviceIdChecked)
+		if (!IsProcessorChecked)
 		{
-			IsPnpDeviceIdChecked = true;
+			IsProcessorChecked = true;
 			try
 			{
 				string text = string.Empty;
