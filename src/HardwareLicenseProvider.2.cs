@@ -265,8 +265,8 @@ namespace Licensing
 		{
 			uint t;
 			// One word is drawn and cached in adapterSeedFive. Its bits are then handed out from
-			// BitThirtyOneMask downward, one per call, and a fresh word is drawn after bit 0 has been
-			// used.
+			// BitThirtyOneMask downward, one per call, and a fresh word is drawn after bit 0 has
+			// been used.
 			if (bitMask == 1)
 			{
 				t = adapterSeedOne ^ (adapterSeedOne << 11);
