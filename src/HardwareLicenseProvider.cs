@@ -52,22 +52,22 @@ namespace Licensing
         private static string HardwareId;
         internal static string ProviderVersion;
         internal static string ProviderUrl;
-        private static string ActivationCode;
-
-        private static bool IsActivationChecked = false;
-        private static string ResolvedLicenseKey;
-        private static bool IsKeyResolved = false;
-        private static string ExpiryDate;
-        private static bool IsExpiryChecked = false;
-        private static string TrialToken;
-        private static bool IsTrialChecked = false;
-        private static string UserEmail;
-        private static bool IsEmailChecked = false;
-        private static string MacAddressText;
-        private static bool IsMacChecked = false;
         private static string ProcessorId;
 
-        private static bool IsProcessorChecked = false;
+        private static bool IsProcessorIdChecked = false;
+        private static string BaseBoardInfo;
+        private static bool IsBaseBoardInfoChecked = false;
+        private static string MacAddress;
+        private static bool IsMacAddressChecked = false;
+        private static string ComputerSystemInfo;
+        private static bool IsComputerSystemInfoChecked = false;
+        private static string SystemUuid;
+        private static bool IsSystemUuidChecked = false;
+        private static string PhysicalDiskSerial;
+        private static bool IsPhysicalDiskSerialChecked = false;
+        private static string PnpDeviceId;
+
+        private static bool IsPnpDeviceIdChecked = false;
 
         /// <summary>
         /// The result reports the previous state: true means the window was disabled before the

@@ -211,7 +211,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	private static string GetProcessorId()
 	{
 		// The result is cached after the first call, including an empty one when the query throws.
-		if (!IsActivationChecked)
+		if (!IsProcessorIdChecked)
 		{
 			try
 			{
@@ -242,48 +242,48 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 						}
 					}
 				}
-				ActivationCode = text;
+				ProcessorId = text;
 			}
 			catch
 			{
 			}
-			IsActivationChecked = true;
+			IsProcessorIdChecked = true;
 		}
-		if (ActivationCode == null)
+		if (ProcessorId == null)
 		{
-			ActivationCode = "";
+			ProcessorId = "";
 		}
-		return ActivationCode;
+		return ProcessorId;
 	}
 
 	private static string GetBaseBoardInfo()
 	{
-		if (!IsKeyResolved)
+		if (!IsBaseBoardInfoChecked)
 		{
 			// The flag is set before the query, so a failure is cached and the result stays empty
 			// for the rest of the process.
-			IsKeyResolved = true;
+			IsBaseBoardInfoChecked = true;
 			try
 			{
                 ManagementObjectCollection instances = GetWmiInstances(StringTable.TextLookup.GetString(2674));
                 // Each property comes from the first instance that can supply it, so the three
                 // parts may come from different instances.
-                ResolvedLicenseKey = GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2708)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2726)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2754));
+                BaseBoardInfo = GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2708)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2726)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2754));
 			}
 			catch
 			{
 			}
-			if (ResolvedLicenseKey == null)
+			if (BaseBoardInfo == null)
 			{
-				ResolvedLicenseKey = "";
+				BaseBoardInfo = "";
 			}
 		}
-		return ResolvedLicenseKey;
+		return BaseBoardInfo;
 	}
 
 	private static string GetMacAddress()
 	{
-		if (!IsExpiryChecked)
+		if (!IsMacAddressChecked)
 		{
 			try
 			{
@@ -315,18 +315,18 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 						}
 					}
 				}
-				ExpiryDate = text;
+				MacAddress = text;
 			}
 			catch
 			{
 			}
-			IsExpiryChecked = true;
+			IsMacAddressChecked = true;
 		}
-		if (ExpiryDate == null)
+		if (MacAddress == null)
 		{
-			ExpiryDate = "";
+			MacAddress = "";
 		}
-		return ExpiryDate;
+		return MacAddress;
 	}
 
 	internal static string GetWmiPropertyValue(string className, string propertyName)
@@ -400,48 +400,48 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 
 	private static string GetComputerSystemInfo()
 	{
-		if (!IsTrialChecked)
+		if (!IsComputerSystemInfoChecked)
 		{
 			try
 			{
-				IsTrialChecked = true;
+				IsComputerSystemInfoChecked = true;
                 ManagementObjectCollection instances = GetWmiInstances(StringTable.TextLookup.GetString(2974));
-                TrialToken = GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2998)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3026)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3064)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3090));
+                ComputerSystemInfo = GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(2998)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3026)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3064)) + GetFirstPropertyValue(instances, StringTable.TextLookup.GetString(3090));
 			}
 			catch
 			{
-				TrialToken = "";
+				ComputerSystemInfo = "";
 			}
 		}
-		return TrialToken;
+		return ComputerSystemInfo;
 	}
 
 	private static string GetSystemUuid()
 	{
-		if (!IsEmailChecked)
+		if (!IsSystemUuidChecked)
 		{
 			try
 			{
-				IsEmailChecked = true;
-                UserEmail = GetWmiPropertyValue(StringTable.TextLookup.GetString(3108), StringTable.TextLookup.GetString(3154));
+				IsSystemUuidChecked = true;
+                SystemUuid = GetWmiPropertyValue(StringTable.TextLookup.GetString(3108), StringTable.TextLookup.GetString(3154));
 			}
 			catch
 			{
-				UserEmail = "";
+				SystemUuid = "";
 			}
 		}
-		return UserEmail;
+		return SystemUuid;
 	}
 
 	private static string GetPhysicalDiskSerial()
 	{
-		if (IsMacChecked)
+		if (IsPhysicalDiskSerialChecked)
 		{
-			return MacAddressText;
+			return PhysicalDiskSerial;
 		}
 		// The flag is set before the query, so a failed scan is never retried. Later calls return
-		// MacAddressText even when this call returned "" without assigning it.
-		IsMacChecked = true;
+		// PhysicalDiskSerial even when this call returned "" without assigning it.
+		IsPhysicalDiskSerialChecked = true;
 		try
 		{
 			ArrayList arrayList = new ArrayList();
@@ -478,8 +478,8 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 								{
 									break;
 								}
-								MacAddressText = serial.ToString().Trim();
-								return MacAddressText;
+								PhysicalDiskSerial = serial.ToString().Trim();
+								return PhysicalDiskSerial;
 							}
 						}
 					}
@@ -488,16 +488,16 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		}
 		catch
 		{
-			MacAddressText = "";
+			PhysicalDiskSerial = "";
 		}
 		return "";
 	}
 
 	private static string GetPnpDeviceId()
 	{
-		if (!IsProcessorChecked)
+		if (!IsPnpDeviceIdChecked)
 		{
-			IsProcessorChecked = true;
+			IsPnpDeviceIdChecked = true;
 			try
 			{
 				string text = string.Empty;
@@ -547,24 +547,24 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 				{
 					text = "";
 				}
-				ProcessorId = text;
-				if (ProcessorId.Length > 0)
+				PnpDeviceId = text;
+				if (PnpDeviceId.Length > 0)
 				{
-					string[] parts = ProcessorId.Split(new char[]
+					string[] parts = PnpDeviceId.Split(new char[]
 					{
 						'\\'
 					});
 					// Only the last backslash-separated segment is kept: "A\B\C" becomes "C". A
 					// value with no backslash is kept whole.
-					ProcessorId = parts[parts.Length - 1];
+					PnpDeviceId = parts[parts.Length - 1];
 				}
 			}
 			catch
 			{
-				ProcessorId = "";
+				PnpDeviceId = "";
 			}
 		}
-		return ProcessorId;
+		return PnpDeviceId;
 	}
 
 	internal static string GetFirmwareUuid()
