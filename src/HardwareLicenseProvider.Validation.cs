@@ -198,7 +198,7 @@ namespace Licensing
 		/// <summary>
 		/// Works on local copies of the state and writes them back once at the end.
 		/// </summary>
-		internal void NextBytes2(byte[] buffer)
+		internal void NextBytes(byte[] buffer)
 		{
 			uint s0 = adapterSeedOne;
 			uint s1 = adapterSeedTwo;

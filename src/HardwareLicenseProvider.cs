@@ -91,7 +91,7 @@ namespace Licensing
         /// needing CloseHandle.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GetCurrentProcess", SetLastError = true, CharSet = CharSet.Ansi)]
-        internal static extern IntPtr GetCurrentProcess2();
+        internal static extern IntPtr GetCurrentProcess();
         [DllImport("kernel32", EntryPoint = "GetFileSize", SetLastError = true)]
         private static extern uint GetFileSize(uint fileHandle, IntPtr fileSizeHigh);
         [DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]

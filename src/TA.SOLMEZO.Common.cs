@@ -13,9 +13,9 @@ namespace TA.SOLMEZO.Common
 		internal byte[] Encrypt(byte[] data, byte[] key)
 		{
 			Rijndael rijndael = Rijndael.Create();
-			HardwareLicenseProvider.SetCipherMode2(rijndael, CipherMode.CBC);
+			HardwareLicenseProvider.SetCipherMode(rijndael, CipherMode.CBC);
 			MemoryStream memoryStream = new MemoryStream();
-			CryptoStream cryptoStream = new CryptoStream(memoryStream, (ICryptoTransform)HardwareLicenseProvider.CreateEncryptor2(rijndael, key, new byte[16]), CryptoStreamMode.Write);
+			CryptoStream cryptoStream = new CryptoStream(memoryStream, (ICryptoTransform)HardwareLicenseProvider.CreateEncryptor(rijndael, key, new byte[16]), CryptoStreamMode.Write);
 			HardwareLicenseProvider.WriteStreamBytes(cryptoStream, data, 0, data.Length);
 			HardwareLicenseProvider.FlushCryptoStream(cryptoStream);
 			// Closing the crypto stream closes the memory stream too; ToArray still works then.
@@ -37,7 +37,7 @@ namespace TA.SOLMEZO.Common
 	/// the address bytes. The fields before them are there for the layout only.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-	internal struct FirmwareTableBuffer
+	internal struct AdapterInfo
 	{
 		public System.IntPtr Next;
 		public uint ComboIndex;
@@ -45,8 +45,8 @@ namespace TA.SOLMEZO.Common
 		public string AdapterName;
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 132)]
 		public string Description;
-		public uint DataLength;
+		public uint AddressLength;
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
-		public byte[] Data;
+		public byte[] Address;
 	}
 }

@@ -96,14 +96,14 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		return ProviderUrl;
 	}
 
-	internal static uint ComputeHashSafe(string directory, string fileName, string text)
+	internal static uint WriteNativeFileSafe(string directory, string fileName, string text)
 	{
 		uint result;
 		try
 		{
             // Note the argument order: text comes first here but last in this method's own
             // parameters.
-            result = ComputeNativeHash(text, directory, fileName);
+            result = WriteNativeFile(text, directory, fileName);
 		}
 		catch
 		{
@@ -113,12 +113,12 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		return result;
 	}
 
-    internal static string QueryNativeStringSafe(string UserName, string fileName)
+    internal static string ReadNativeFileSafe(string directory, string fileName)
 	{
 		string result;
 		try
 		{
-            result = QueryNativeString(UserName, fileName);
+            result = ReadNativeFile(directory, fileName);
 		}
 		catch
 		{
@@ -173,9 +173,9 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		}
 	}
 
-    private static string QueryNativeString(string UserName, string fileName)
+    private static string ReadNativeFile(string directory, string fileName)
 	{
-		uint handle = CreateFile(UserName + StringTable.TextLookup.GetString(2602) + fileName, BitThirtyOneMask, 1U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
+		uint handle = CreateFile(directory + StringTable.TextLookup.GetString(2602) + fileName, BitThirtyOneMask, 1U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
 		// uint.MaxValue is the 32-bit form of the invalid-handle value that CreateFile returns on
 		// failure.
 		if (handle != uint.MaxValue)
@@ -189,10 +189,10 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 			return Encoding.ASCII.GetString(array, 0, array.Length);
 		}
 		// The exception message carries only the first path part.
-		throw new Exception(UserName);
+		throw new Exception(directory);
 	}
 
-    private static uint ComputeNativeHash(string text, string directory, string fileName)
+    private static uint WriteNativeFile(string text, string directory, string fileName)
 	{
 		byte[] bytes = Encoding.ASCII.GetBytes(text);
 		uint result = 0U;
@@ -287,8 +287,8 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		{
 			try
 			{
-				// The enumeration below runs only when GetFirmwareUuid finds nothing.
-				string text = GetFirmwareUuid();
+				// The enumeration below runs only when GetAdapterAddress finds nothing.
+				string text = GetAdapterAddress();
 				if (text.Length == 0)
 				{
 					text = string.Empty;
@@ -444,21 +444,21 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		IsPhysicalDiskSerialChecked = true;
 		try
 		{
-			ArrayList arrayList = new ArrayList();
+			ArrayList deviceIds = new ArrayList();
             ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(StringTable.TextLookup.GetString(3182));
 			foreach (ManagementBaseObject managementBaseObject in managementObjectSearcher.Get())
 			{
 				ManagementObject managementObject = (ManagementObject)managementBaseObject;
                 if (managementObject[StringTable.TextLookup.GetString(3244)] != null && managementObject[StringTable.TextLookup.GetString(3264)] != null && managementObject[StringTable.TextLookup.GetString(3294)].ToString() != StringTable.TextLookup.GetString(3324) && managementObject[StringTable.TextLookup.GetString(3334)].ToString() != StringTable.TextLookup.GetString(3364))
                 {
-					arrayList.Add(managementObject[StringTable.TextLookup.GetString(3376)].ToString());
+					deviceIds.Add(managementObject[StringTable.TextLookup.GetString(3376)].ToString());
 				}
 			}
 			managementObjectSearcher = new ManagementObjectSearcher(StringTable.TextLookup.GetString(3396));
 			ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
 			// Disks are tried in the order the first query listed them, and the first usable
 			// serial wins.
-			foreach (string deviceId in arrayList)
+			foreach (string deviceId in deviceIds)
 			{
 				foreach (ManagementBaseObject mediaBaseObject in managementObjectCollection)
 				{
@@ -567,14 +567,14 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 		return PnpDeviceId;
 	}
 
-	internal static string GetFirmwareUuid()
+	internal static string GetAdapterAddress()
 	{
 		string text = string.Empty;
 		try
 		{
-            long size = (long)Marshal.SizeOf(typeof(FirmwareTableBuffer));
+            long size = Marshal.SizeOf(typeof(AdapterInfo));
 			IntPtr buffer = Marshal.AllocHGlobal(new IntPtr(size));
-			// The first call uses a buffer sized to one FirmwareTableBuffer. On status 111 the
+			// The first call uses a buffer sized to one AdapterInfo. On status 111 the
 			// buffer is grown to the size the call wrote back into size, and the call is made once
 			// more.
 			int status = GetAdaptersInfo(buffer, ref size);
@@ -585,13 +585,12 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 			}
 			if (status == 0)
 			{
-				IntPtr pointer = buffer;
-                // Only the first structure in the buffer is read. DataLength bytes of Data are
+                // Only the first structure in the buffer is read. AddressLength bytes of Address are
                 // formatted, each with the looked-up format.
-                FirmwareTableBuffer table = (FirmwareTableBuffer)Marshal.PtrToStructure(pointer, typeof(FirmwareTableBuffer));
-                for (int i = 0; i < (long)(ulong)table.DataLength; i++)
+                AdapterInfo adapter = (AdapterInfo)Marshal.PtrToStructure(buffer, typeof(AdapterInfo));
+                for (int i = 0; i < adapter.AddressLength; i++)
 				{
-                    text += table.Data[i].ToString(StringTable.TextLookup.GetString(3814));
+                    text += adapter.Address[i].ToString(StringTable.TextLookup.GetString(3814));
                 }
 				Marshal.FreeHGlobal(buffer);
 			}
@@ -675,7 +674,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object GetManifestResourceStream2(object assembly, object name)
+    internal static object GetManifestResourceStream(object assembly, object name)
 	{
 		return ((Assembly)assembly).GetManifestResourceStream((string)name);
 	}
@@ -768,9 +767,9 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object QueryNativeStringBoxed(object directory, object fileName)
+    internal static object ReadNativeFileBoxed(object directory, object fileName)
 	{
-		return QueryNativeStringSafe((string)directory, (string)fileName);
+		return ReadNativeFileSafe((string)directory, (string)fileName);
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -837,9 +836,9 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static uint ComputeHashBoxed(object directory, object fileName, object text)
+    internal static uint WriteNativeFileBoxed(object directory, object fileName, object text)
 	{
-		return ComputeHashSafe((string)directory, (string)fileName, (string)text);
+		return WriteNativeFileSafe((string)directory, (string)fileName, (string)text);
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -861,13 +860,13 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static void SetCipherMode2(object algorithm, CipherMode ciphermode)
+    internal static void SetCipherMode(object algorithm, CipherMode ciphermode)
 	{
 		((SymmetricAlgorithm)algorithm).Mode = ciphermode;
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object CreateEncryptor2(object algorithm, object key, object iv)
+    internal static object CreateEncryptor(object algorithm, object key, object iv)
 	{
 		return ((SymmetricAlgorithm)algorithm).CreateEncryptor((byte[])key, (byte[])iv);
 	}
@@ -879,7 +878,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object CreateCryptoContext(bool first, bool second, bool third, bool fourth, bool fifth, bool sixth)
+    internal static object ComputeLicenseHashBoxed(bool first, bool second, bool third, bool fourth, bool fifth, bool sixth)
 	{
 		return ComputeLicenseHash(first, second, third, fourth, fifth, sixth);
 	}

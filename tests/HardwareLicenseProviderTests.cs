@@ -91,7 +91,7 @@ namespace Tests
 			first.Seed(7);
 			second.Seed(7);
 			byte[] buffer = new byte[10];
-			first.NextBytes2(buffer);
+			first.NextBytes(buffer);
 			for (int word = 0; word < 3; word++)
 			{
 				uint value = second.NextUInt();
@@ -135,8 +135,8 @@ namespace Tests
 			{
 				HardwareLicenseProvider.WriteAllBytes(path, new byte[] { 1, 2, 3, 250 });
 				Assert.Equal(new byte[] { 1, 2, 3, 250 }, HardwareLicenseProvider.ReadAllBytes(path));
-				Assert.Equal("", HardwareLicenseProvider.QueryNativeStringSafe(Path.GetDirectoryName(path), Path.GetFileName(path)));
-				Assert.Equal(0u, HardwareLicenseProvider.ComputeHashSafe(Path.GetDirectoryName(path), Path.GetFileName(path), "text"));
+				Assert.Equal("", HardwareLicenseProvider.ReadNativeFileSafe(Path.GetDirectoryName(path), Path.GetFileName(path)));
+				Assert.Equal(0u, HardwareLicenseProvider.WriteNativeFileSafe(Path.GetDirectoryName(path), Path.GetFileName(path), "text"));
 			}
 			finally
 			{
