@@ -2,29 +2,25 @@ using System.ComponentModel;
 using System.Management;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 
 namespace Licensing
 {
 	internal partial class HardwareLicenseProvider : LicenseProvider
 	{
 		/// <summary>
-		/// Each flag selects one hardware source; t comes first in the code although it is the
-		/// fifth parameter. The same flags on the same hardware must give the same code, so section
-		/// order, byte indices and encoding must stay fixed.
+		/// Each flag selects one hardware source; useComputerSystem comes first in the code although
+		/// it is the fifth parameter. The same flags on the same hardware must give the same code,
+		/// so section order, byte indices and encoding must stay fixed.
 		/// </summary>
-		internal static string ComputeLicenseHash(bool e, bool q, bool r, bool s, bool t, bool u)
+		internal static string ComputeLicenseHash(bool useProcessor, bool useMac, bool useBaseBoard, bool useDiskSerial, bool useComputerSystem, bool useUuid)
 		{
-			string empty;
-			object obj;
 			// Callers run one at a time under HashLock, so hardware queries and string building
 			// never interleave.
-			Monitor.Enter(obj = HashLock);
-			try
+			lock (HashLock)
 			{
 				string str = "";
 				MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-				if (!t)
+				if (!useComputerSystem)
 				{
 					str = StringTable.TextLookup.eBS7ZNxD5(2114);
 				}
@@ -37,7 +33,7 @@ namespace Licensing
 				// A section whose flag is off hashes the code built so far, so its bytes depend on
 				// every earlier section; changing one earlier section changes all later filler
 				// bytes.
-				if (!e)
+				if (!useProcessor)
 				{
 					byte[] numArray1 = mD5CryptoServiceProvider.ComputeHash(Encoding.Unicode.GetBytes(str));
 					str = string.Concat(str, numArray1[6].ToString(StringTable.TextLookup.eBS7ZNxD5(2150)));
@@ -51,7 +47,7 @@ namespace Licensing
 					str = str + numArray2[3].ToString(StringTable.TextLookup.eBS7ZNxD5(2128));
 					str = str + numArray2[11].ToString(StringTable.TextLookup.eBS7ZNxD5(2136)) + StringTable.TextLookup.eBS7ZNxD5(2144);
 				}
-				if (q)
+				if (useMac)
 				{
 					byte[] numArray3 = mD5CryptoServiceProvider.ComputeHash(Encoding.Unicode.GetBytes(GetMacAddress()));
 					str = str + numArray3[3].ToString(StringTable.TextLookup.eBS7ZNxD5(2172));
@@ -63,7 +59,7 @@ namespace Licensing
 					str = str + numArray4[15].ToString(StringTable.TextLookup.eBS7ZNxD5(2194));
 					str = str + numArray4[7].ToString(StringTable.TextLookup.eBS7ZNxD5(2202)) + StringTable.TextLookup.eBS7ZNxD5(2210);
 				}
-				if (r)
+				if (useBaseBoard)
 				{
 					byte[] numArray5 = mD5CryptoServiceProvider.ComputeHash(Encoding.Unicode.GetBytes(GetBaseBoardInfo()));
 					str = str + numArray5[3].ToString(StringTable.TextLookup.eBS7ZNxD5(2216));
@@ -75,7 +71,7 @@ namespace Licensing
 					str = str + numArray6[2].ToString(StringTable.TextLookup.eBS7ZNxD5(2238));
 					str = str + numArray6[14].ToString(StringTable.TextLookup.eBS7ZNxD5(2246)) + StringTable.TextLookup.eBS7ZNxD5(2254);
 				}
-				if (s)
+				if (useDiskSerial)
 				{
 					byte[] numArray7 = mD5CryptoServiceProvider.ComputeHash(Encoding.Unicode.GetBytes(GetPhysicalDiskSerial()));
 					str = str + numArray7[3].ToString(StringTable.TextLookup.eBS7ZNxD5(2260));
@@ -88,7 +84,7 @@ namespace Licensing
 					str = str + numArray8[9].ToString(StringTable.TextLookup.eBS7ZNxD5(2290)) + StringTable.TextLookup.eBS7ZNxD5(2298);
 				}
 				// The last section appends no separator after its two bytes.
-				if (u)
+				if (useUuid)
 				{
 					byte[] numArray9 = mD5CryptoServiceProvider.ComputeHash(Encoding.Unicode.GetBytes(GetSystemUuid()));
 					str = str + numArray9[3].ToString(StringTable.TextLookup.eBS7ZNxD5(2304));
@@ -100,13 +96,8 @@ namespace Licensing
 					str = str + numArray10[6].ToString(StringTable.TextLookup.eBS7ZNxD5(2320));
 					str = str + numArray10[8].ToString(StringTable.TextLookup.eBS7ZNxD5(2328));
 				}
-				empty = str;
+				return str;
 			}
-			finally
-			{
-				Monitor.Exit(obj);
-			}
-			return empty;
 		}
 	}
 }
