@@ -27,12 +27,12 @@ namespace Licensing
         private const uint HashSeedThree = 0x104AA1AD;
         private const uint BitThirtyMask = 0x40000000;
         private const uint BitThirtyOneMask = 0x80000000;
-        private const uint ChannelOne = 1;
-        private const uint ChannelTwo = 2;
-        private const uint ChannelOneAlt = 1;
-        private const uint ChannelTwoAlt = 2;
-        private const uint ChannelThree = 3;
-        private const uint ChannelFour = 4;
+        private const uint FileShareRead = 1;
+        private const uint FileShareWrite = 2;
+        private const uint CreateNew = 1;
+        private const uint CreateAlways = 2;
+        private const uint OpenExisting = 3;
+        private const uint OpenAlways = 4;
         internal static object ProviderLock = new object();
         internal static object HashLock = new object();
         private static SortedList LicenseCache;

@@ -175,7 +175,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 
     private static string ReadNativeFile(string directory, string fileName)
 	{
-		uint handle = CreateFile(directory + StringTable.TextLookup.GetString(2602) + fileName, BitThirtyOneMask, 1U, IntPtr.Zero, 3U, 0U, IntPtr.Zero);
+		uint handle = CreateFile(directory + StringTable.TextLookup.GetString(2602) + fileName, BitThirtyOneMask, FileShareRead, IntPtr.Zero, OpenExisting, 0U, IntPtr.Zero);
 		// uint.MaxValue is the 32-bit form of the invalid-handle value that CreateFile returns on
 		// failure.
 		if (handle != uint.MaxValue)
@@ -196,7 +196,7 @@ internal partial class HardwareLicenseProvider : LicenseProvider
 	{
 		byte[] bytes = Encoding.ASCII.GetBytes(text);
 		uint result = 0U;
-		uint handle = CreateFile(directory + StringTable.TextLookup.GetString(2608) + fileName, BitThirtyMask, 2U, IntPtr.Zero, 2U, 0U, IntPtr.Zero);
+		uint handle = CreateFile(directory + StringTable.TextLookup.GetString(2608) + fileName, BitThirtyMask, FileShareWrite, IntPtr.Zero, CreateAlways, 0U, IntPtr.Zero);
 		bool written = WriteFile(handle, bytes, (uint)bytes.Length, ref result, IntPtr.Zero);
 		// The handle is closed before the result is checked, so it is released whether or not the
 		// write succeeded.
