@@ -245,11 +245,11 @@ namespace Licensing
 
 		internal uint NextUInt()
 		{
-			uint mixed, t = adapterSeedOne ^ (adapterSeedOne << 11);
+			uint t = adapterSeedOne ^ (adapterSeedOne << 11);
 			adapterSeedOne = adapterSeedTwo;
 			adapterSeedTwo = adapterSeedThree;
 			adapterSeedThree = adapterSeedFour;
-			return adapterSeedFour = (mixed = adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8));
+			return adapterSeedFour = (adapterSeedFour ^ (adapterSeedFour >> 19)) ^ (t ^ (t >> 8));
 		}
 
 		internal int NextPositiveInt()
